@@ -108,6 +108,10 @@ namespace Centrador
 		{
 			if (mensaje.Msg.Equals(IdDeMensajeDeAtajo))
 			{
+				if (mensaje.LParam == (IntPtr)0x410006)
+				{
+					Ubicación();
+				}
 				if (mensaje.LParam == (IntPtr)0x420006)
 				{
 					Expandir();
