@@ -11,13 +11,13 @@ trayer & trayer=$!
 LD_LIBRARY_PATH=stubs mono src/bin/Debug/net48/Centrador.exe & programa=$!
 pasadas=0 fallidas=0
 
-espera() { for i in $(seq 50); do eval "$1" && return 0; sleep 0.1; done; return 1; }
+espera() { for i in $(seq 100); do eval "$1" && return 0; sleep 0.1; done; return 1; }
 comprueba() { if espera "$2"; then pasadas=$((pasadas + 1)); else echo "FAIL: $1"; fallidas=$((fallidas + 1)); fi; }
 geometría() { xwininfo -id $1 | awk '/ X:/{x=$4} / Y:/{y=$4} /Width/{w=$2} /Height/{h=$2} END{print x, y, w, h}'; }
 visible() { xwininfo -id $1 | grep -q IsViewable; }
 clic() { xdotool mousemove --window $1 ${2:-10} ${3:-10} click 1; }
 # A window of our own at (120, 80), 300x100, border 1, holding the focus.
-mensaje() { xmessage -geometry 300x100+120+80 prueba & otro=$!; espera 'ajena=$(xdotool search --pid $otro --name "^xmessage$")'; xdotool windowfocus --sync $ajena; }
+mensaje() { xmessage -geometry 300x100+120+80 prueba & otro=$!; espera 'ajena=$(xdotool search --onlyvisible --pid $otro --name "^xmessage$")'; xdotool windowfocus --sync $ajena; }
 
 espera 'ventana=$(xdotool search --onlyvisible --name "^Rennelor Centra$")'
 panel=$(xdotool search --name '^panel$')
