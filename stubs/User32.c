@@ -185,7 +185,7 @@ int ShowWindow(long manejador, int estadoDeLaVentana)
 int SetForegroundWindow(long manejador)
 {
 	Window ventana = Superior(manejador);
-	XRaiseWindow(pantalla, ventana);
+	XRaiseWindow(Abrir(), ventana);
 	XSetInputFocus(pantalla, ventana, RevertToParent, CurrentTime);
 	XSync(pantalla, False);
 	return 1;
